@@ -123,12 +123,17 @@ namespace TaskTrackerWidget
         private void PlusButton_Click(object sender, RoutedEventArgs e)
         {
             DateTime today = DateTime.Now.Date;
-            // The first click on a new calendar day resets only the daily count; the monthly total
-            // keeps growing.
+            // The first click on a new calendar day resets the daily count and clears the boxes; the
+            // monthly total keeps growing until a new month starts.
             if (taskData.LastUpdateDate != today)
             {
+                if (taskData.LastUpdateDate.Year != today.Year || taskData.LastUpdateDate.Month != today.Month)
+                {
+                    taskData.MonthlyTasksCompleted = 0;
+                }
                 taskData.DailyTasksCompleted = 0;
                 taskData.LastUpdateDate = today;
+                taskData.TaskProgress.Clear();
             }
 
             // Caps the daily count at 6, matching the daily progress bar's Maximum.
@@ -161,11 +166,34 @@ namespace TaskTrackerWidget
                     // the key already exists by then, the task is not counted a second time.
                     if (!taskData.TaskProgress.ContainsKey(taskKey))
                     {
-                        taskData.TaskProgress[taskKey] = 1;
-                        taskData.DailyTasksCompleted++;
-                        taskData.MonthlyTasksCompleted++;
-                        UpdateUI();
-                        SaveData();
+                        // The same new-day and new-month reset as the "+" button; it sits behind the
+                        // key check so the boxes that the start's UpdateUI checks don't trigger it.
+                        DateTime today = DateTime.Now.Date;
+                        if (taskData.LastUpdateDate != today)
+                        {
+                            if (taskData.LastUpdateDate.Year != today.Year || taskData.LastUpdateDate.Month != today.Month)
+                            {
+                                taskData.MonthlyTasksCompleted = 0;
+                            }
+                            taskData.DailyTasksCompleted = 0;
+                            taskData.LastUpdateDate = today;
+                            taskData.TaskProgress.Clear();
+                        }
+
+                        // The same daily cap of 6 as the "+" button; a box over the cap is unchecked.
+                        if (taskData.DailyTasksCompleted < 6)
+                        {
+                            taskData.TaskProgress[taskKey] = 1;
+                            taskData.DailyTasksCompleted++;
+                            taskData.MonthlyTasksCompleted++;
+                            UpdateUI();
+                            SaveData();
+                        }
+                        else
+                        {
+                            checkBox.IsChecked = false;
+                            MessageBox.Show("You have reached the daily task limit.");
+                        }
                     }
                 }
             }
