@@ -120,11 +120,11 @@ namespace TaskTrackerWidget
             MonthlyProgressBar.Value = taskData.MonthlyTasksCompleted;
         }
 
-        private void PlusButton_Click(object sender, RoutedEventArgs e)
+        // The first task counted on a new calendar day resets the daily count and clears the boxes;
+        // the monthly total keeps growing until a new month starts.
+        private void ResetOnNewDay()
         {
             DateTime today = DateTime.Now.Date;
-            // The first click on a new calendar day resets the daily count and clears the boxes; the
-            // monthly total keeps growing until a new month starts.
             if (taskData.LastUpdateDate != today)
             {
                 if (taskData.LastUpdateDate.Year != today.Year || taskData.LastUpdateDate.Month != today.Month)
@@ -135,6 +135,11 @@ namespace TaskTrackerWidget
                 taskData.LastUpdateDate = today;
                 taskData.TaskProgress.Clear();
             }
+        }
+
+        private void PlusButton_Click(object sender, RoutedEventArgs e)
+        {
+            ResetOnNewDay();
 
             // Caps the daily count at 6, matching the daily progress bar's Maximum.
             if (taskData.DailyTasksCompleted < 6)
@@ -168,17 +173,7 @@ namespace TaskTrackerWidget
                     {
                         // The same new-day and new-month reset as the "+" button; it sits behind the
                         // key check so the boxes that the start's UpdateUI checks don't trigger it.
-                        DateTime today = DateTime.Now.Date;
-                        if (taskData.LastUpdateDate != today)
-                        {
-                            if (taskData.LastUpdateDate.Year != today.Year || taskData.LastUpdateDate.Month != today.Month)
-                            {
-                                taskData.MonthlyTasksCompleted = 0;
-                            }
-                            taskData.DailyTasksCompleted = 0;
-                            taskData.LastUpdateDate = today;
-                            taskData.TaskProgress.Clear();
-                        }
+                        ResetOnNewDay();
 
                         // The same daily cap of 6 as the "+" button; a box over the cap is unchecked.
                         if (taskData.DailyTasksCompleted < 6)
