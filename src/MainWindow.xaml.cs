@@ -16,9 +16,8 @@ namespace TaskTrackerWidget
 
         public TaskData()
         {
-            // Runs before any property initializer, so this always creates the dictionary; loaders
-            // can add keys without a null check.
-            TaskProgress = TaskProgress ?? new Dictionary<string, int>();
+            // Always creates the dictionary, so loaders can add keys without a null check.
+            TaskProgress = new Dictionary<string, int>();
         }
     }
 
