@@ -162,9 +162,9 @@ namespace TaskTrackerWidget
             {
                 // Character 4 of a name like "Task3CheckBox" is the task digit, so the key matches
                 // the "TaskN" keys that UpdateUI reads; names must keep this pattern.
-                if (int.TryParse(checkBox.Name.Substring(4, 1), out int taskNumberIndex))
+                if (int.TryParse(checkBox.Name.Substring(4, 1), out int taskNumber))
                 {
-                    string taskKey = $"Task{taskNumberIndex}";
+                    string taskKey = $"Task{taskNumber}";
 
                     // UpdateUI sets IsChecked on every box, which raises Checked again; because
                     // the key already exists by then, the task is not counted a second time.
